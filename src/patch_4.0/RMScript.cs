@@ -515,7 +515,7 @@ public partial class RMScript : RandomMap
                 //npcs
                 if (isLegendary)
                 {
-                    return;
+                    continue;
                 }
 
                 List<string> npcProtos = new List<string>{
