@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
+using static MapTests;
 
 public class AttackTests
 {
@@ -10,11 +11,6 @@ public class AttackTests
 		RMScript map = new RMScript();
 		RandomMap.InitializeFromScenario("sample.scenario");
 		return map;
-	}
-
-	static Trigger Find(string strName)
-	{
-		return MapTests.Find(strName);
 	}
 
 	static List<UnitDataSet> Wave()

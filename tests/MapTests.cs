@@ -7,18 +7,6 @@ using Xunit;
 
 public class MapTests
 {
-	// as the host start runs a map: create it, give it its variables, call Main()
-	static void RunMap(params string[] variables)
-	{
-		RMScript map = new RMScript();
-		foreach(string variable in variables)
-		{
-			string[] nameValue = variable.Split('=');
-			RandomMap.Variables[nameValue[0]] = nameValue[1];
-		}
-		map.Main();
-	}
-
 	internal static Trigger Find(string strName)
 	{
 		return RandomMap.Triggers.Single(t => t.mName == strName);
@@ -27,7 +15,7 @@ public class MapTests
 	[Fact]
 	public void MapWithoutScenarioFileFailsAndBuildsNothing()
 	{
-		RunMap("IsLEGENDARY=true");
+		Host.Main(new[] { "IsLEGENDARY=true" });
 
 		Assert.Equal("Failed to load. Invalid scenarioFile.", RandomMap.StatusText);
 		Assert.Empty(RandomMap.Triggers);
@@ -38,7 +26,7 @@ public class MapTests
 	[InlineData("3", "region:[Winter], MainPlayerID:[1]")]
 	public void MapLoadsScenarioAndWritesSoloOrCoopSettings(string strCoopPlayer, string strSettingsEnd)
 	{
-		RunMap("scenarioFile=sample.scenario", "CoopPlayerID=" + strCoopPlayer);
+		Host.Main(new[] { "scenarioFile=sample.scenario", "CoopPlayerID=" + strCoopPlayer });
 
 		Assert.Equal("Done.", RandomMap.StatusText);
 		Assert.EndsWith(strSettingsEnd, RandomMap.Log.Single(line => line.StartsWith("MAP SETTINGS")));
@@ -49,7 +37,7 @@ public class MapTests
 	[Fact]
 	public void EnemyDifficultyGivesEachAIPlayerTheTierValues()
 	{
-		RunMap("scenarioFile=sample.scenario");
+		Host.Main(new[] { "scenarioFile=sample.scenario" });
 
 		Assert.Equal(10, RandomMap.Triggers.Count(t => t.mName.Contains("_SetCustomUnitDifficulty_")));
 		foreach(int p in new[] { 3, 4 })
@@ -64,7 +52,7 @@ public class MapTests
 	[Fact]
 	public void LegendaryMapStrengthensTheTowersOfEveryAIPlayer()
 	{
-		RunMap("scenarioFile=sample.scenario", "IsLEGENDARY=true");
+		Host.Main(new[] { "scenarioFile=sample.scenario", "IsLEGENDARY=true" });
 
 		List<string> effects = RandomMap.Triggers.SelectMany(t => t.mEffects).ToList();
 		foreach(int p in new[] { 3, 4 })
@@ -79,7 +67,7 @@ public class MapTests
 	[Fact]
 	public void GeneralsAttackTheTownsAndDrainTeamOne()
 	{
-		RunMap("scenarioFile=sample.scenario", "IsLEGENDARY=true", "GeneralsPlayerID=4", "GeneralsTime=600", "bEconNerf=true");
+		Host.Main(new[] { "scenarioFile=sample.scenario", "IsLEGENDARY=true", "GeneralsPlayerID=4", "GeneralsTime=600", "bEconNerf=true" });
 
 		Army army = RandomMap.Armies.Single();
 		Assert.Equal("GENERALS_ATTACK", army.mName);
@@ -101,7 +89,7 @@ public class MapTests
 	[InlineData("99", 5)]
 	public void PlayerTierComesFromTheLevelUpToTheLastTier(string strLevel, int nTier)
 	{
-		RunMap("scenarioFile=sample.scenario", "PlayerLevel=" + strLevel);
+		Host.Main(new[] { "scenarioFile=sample.scenario", "PlayerLevel=" + strLevel });
 
 		Assert.Equal(new[] { "QuestVarSet(UtilsGT_PLAYER_TIER, " + nTier + ")" }, Find("UtilsGT_TRIGGER_INIT").mEffects);
 	}
