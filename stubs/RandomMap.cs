@@ -415,7 +415,7 @@ public abstract class RandomMap
 
 	static string Line(string strWhat, params object[] args)
 	{
-		return strWhat + "(" + string.Join(", ", args) + ")";
+		return strWhat + "(" + string.Join(", ", Array.ConvertAll(args, arg => Convert.ToString(arg, CultureInfo.InvariantCulture))) + ")";
 	}
 
 	public static void TriggerCondition_Timer(float seconds)
