@@ -26,12 +26,13 @@ public class MapTests
 	[InlineData("3", "region:[Winter], MainPlayerID:[1]")]
 	public void MapLoadsScenarioAndWritesSoloOrCoopSettings(string strCoopPlayer, string strSettingsEnd)
 	{
-		Host.Main(new[] { "scenarioFile=sample.scenario", "CoopPlayerID=" + strCoopPlayer });
+		Host.Main(new[] { "scenarioFile=sample.scenario", "CoopPlayerID=" + strCoopPlayer, "bIsELITE=true" });
 
 		Assert.Equal("Done.", RandomMap.StatusText);
 		Assert.EndsWith(strSettingsEnd, RandomMap.Log.Single(line => line.StartsWith("MAP SETTINGS")));
 		Assert.Equal(2, RandomMap.Units.Count(u => u.mProto == "NPC_Winter_Unit_IceKing"));
 		Assert.Equal(new[] { "QuestVarSet(CYPRUS_NUGGET_DEFENDERS, 1)" }, Find("CYPRUS_NUGGET_CHECKER").mEffects);
+		Assert.Equal(new[] { "QuestVarSet(IsREPEAT, 0)", "QuestVarSet(IsELITE, 1)", "QuestVarSet(IsLEGENDARY, 0)" }, Find("CommonMapSetup_TRIGGER_INIT").mEffects);
 	}
 
 	[Fact]

@@ -89,7 +89,7 @@ public partial class RMScript : RandomMap
 	{
 		CreateTrigger("CommonMapSetup_TRIGGER_INIT", true, true);
 		TriggerEffect_QuestVarSet("IsREPEAT", bIsRepeat ? 1 : 0);
-		TriggerEffect_QuestVarSet("bIsELITE", bIsElite ? 1 : 0);
+		TriggerEffect_QuestVarSet("IsELITE", bIsElite ? 1 : 0);
 		TriggerEffect_QuestVarSet("IsLEGENDARY", bIsLegendary ? 1 : 0);
 	}
 }
