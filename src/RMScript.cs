@@ -5,7 +5,7 @@ public partial class RMScript : RandomMap
 {
 	public int UtilsWA_ConditionalSpawnPatrolLoop(float nDelay, int nPlayer, List<UnitDataSet> UnitData, int nGroupCount, float nGroupInterval, Action<int> ConditionalAction, List<string> SpawnLocList, List<string> PatrolLocList, float WaveLoopInterval)
 	{
-		int ret_armyID = 0;
+		int ret_spawnTrigID = 0;
 
 		for(int i = 0; i < nGroupCount; i++)
 		{
@@ -15,15 +15,15 @@ public partial class RMScript : RandomMap
 			int iIndex = RandInt(0, count-1);
 			string spawnLoc = SpawnLocList[iIndex];
 
-			ret_armyID = Core_SpawnGroup(delay, nPlayer, UnitData, spawnLoc, PatrolLocList, WaveLoopInterval, true, true, null, null, null, -1);
+			ret_spawnTrigID = Core_SpawnGroup(delay, nPlayer, UnitData, spawnLoc, PatrolLocList, WaveLoopInterval, true, true, null, null, null, -1);
 
 			if(ConditionalAction != null)
 			{
-				ConditionalAction(ret_armyID);
+				ConditionalAction(ret_spawnTrigID);
 			}
 		}
 
-		return ret_armyID;
+		return ret_spawnTrigID;
 	}
 
 	public int UtilsWA_SpawnPatrolLoop(float nDelay, int nPlayer, List<UnitDataSet> UnitData, List<string> SpawnLocList, List<string> PatrolLocList, float WaveLoopInterval)
@@ -33,7 +33,7 @@ public partial class RMScript : RandomMap
 
     public int UtilsWA_SpawnPatrolLoop(float nDelay, int nPlayer, List<UnitDataSet> UnitData, int nGroupCount, float nGroupInterval, List<string> SpawnLocList, List<string> PatrolLocList, float WaveLoopInterval)
 	{
-		int ret_armyID = 0;
+		int ret_spawnTrigID = 0;
 
 		for(int i = 0; i < nGroupCount; i++)
 		{
@@ -43,10 +43,10 @@ public partial class RMScript : RandomMap
 			int iIndex = RandInt(0, count-1);
 			string spawnLoc = SpawnLocList[iIndex];
 
-			ret_armyID = Core_SpawnGroup(delay, nPlayer, UnitData, spawnLoc, PatrolLocList, WaveLoopInterval, true, true, null, null, null, -1);
+			ret_spawnTrigID = Core_SpawnGroup(delay, nPlayer, UnitData, spawnLoc, PatrolLocList, WaveLoopInterval, true, true, null, null, null, -1);
 		}
 
-		return ret_armyID;
+		return ret_spawnTrigID;
 	}
 
 	private int Core_SpawnGroup(float nDelay, int nPlayer, List<UnitDataSet> UnitData, string strSpawnLoc, List<string> TargetLocList, float nWaveLoopInterval, bool bLoopArmyCheck, bool bPatrol, List<UnitDataSet> DropOffUnitData, string strDropLoc, string strAttackLoc, int PredefinedArmyID)
